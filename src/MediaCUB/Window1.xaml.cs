@@ -17,7 +17,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using System.Xml.Serialization;
-using Microsoft.Windows.Controls.Primitives;
 using MediaCUB.V17;
 using MediaCUB.TF1;
 using MediaCUB.FTV;
