@@ -5,7 +5,7 @@ using MediaCUB.Properties;
 namespace MediaCUB
 {
     /// <summary>
-    /// Outil de téléchargement externe (rtmpdump, msdl), cherché à côté de l'exe puis dans le PATH :
+    /// Outil de téléchargement externe (rtmpdump, msdl), que Windows cherche à côté de l'exe puis dans le PATH :
     /// chaque ligne qu'il écrit est relayée par DataReceivedEvent, avec l'outil pour émetteur
     /// </summary>
     public abstract class ExternalDownloader
