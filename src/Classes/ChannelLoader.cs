@@ -286,7 +286,7 @@ namespace MediaCUB
         /// <summary>
         /// Le titre sans \/:*?"&lt;&gt;| et l'extension de l'adresse (.flv sans extension)
         /// </summary>
-        static string FileName(string title, string video)
+        internal static string FileName(string title, string video)
         {
             string extension = Path.GetExtension(video.Split('?')[0]);
             return Regex.Replace(title, "[\\\\/:*?\"<>|]", "") + (extension == "" ? ".flv" : extension);

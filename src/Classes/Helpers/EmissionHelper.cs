@@ -63,6 +63,7 @@ namespace MediaCUB {
             _downloadPath = Properties.Settings.Default.DownloadFolder + "\\" + _fileName;
             _UseSfwVfy = useSwfVfy;
             _SfwVfyUrl = swfVfyUrl;
+            client.DownloadFileCompleted += new AsyncCompletedEventHandler(DlAsyncCompleted);
         }
 
         public void KillDownload() {
@@ -123,12 +124,16 @@ namespace MediaCUB {
                     if (DownloadPath.EndsWith("\\") || DownloadPath == "") 
                     {
                         var rgx = new System.Text.RegularExpressions.Regex("[\\/:*?\"<>|]");
-                        DownloadPath = rgx.Replace(NomEmission.Split('(')[0], "");
+                        DownloadPath += ChannelLoader.FileName(rgx.Replace(NomEmission.Split('(')[0], ""), VideoUrl);
                     }
                     if (DownloadPath == "") 
                     {
                         return;
                     }
+                }
+                if (client.IsBusy)
+                {
+                    return;
                 }
                 this.StartDlTime = DateTime.Now;
                 client.DownloadProgressChanged += new DownloadProgressChangedEventHandler(DlAsyncDataReceived);
@@ -154,6 +159,22 @@ namespace MediaCUB {
             DlETA = min.Substring(min.Length - 2) + ":" + sec.Substring(sec.Length - 2);
             if (elapsed > 0)
                 DlSpeed = ((long)(e.BytesReceived / elapsed /1024)).ToString() + " Ko/s ";
+        }
+
+        protected virtual void DlAsyncCompleted(object sender, AsyncCompletedEventArgs e) {
+            Downloading = false;
+            if (e.Error != null) {
+                LogWindow.Dispatcher.Invoke(new term.AddTextToLogCallBack(LogWindow.AddTextToLog), NomEmission + " : " + e.Error.Message + Environment.NewLine);
+            }
+            else if (!e.Cancelled) {
+                _downloadComplete = true;
+                OnPropertyChanged("DownloadComplete");
+                if (MainWindow.WindowState == WindowState.Minimized) {
+                    MainWindow.MinimizeToTrayI.ShowBaloon("Téléchargement de '" + NomEmission + "' términé :)");
+                }
+                DlProgress = 100;
+                LogWindow.Dispatcher.Invoke(new term.AddTextToLogCallBack(LogWindow.AddTextToLog), "Téléchargement de '" + NomEmission + "' términé :)" + Environment.NewLine);
+            }
         }
 
         private void Downloader_DataReceivedEvent(object sender, DataReceivedEventArgs e) {
