@@ -163,10 +163,12 @@ namespace MediaCUB {
 
         protected virtual void DlAsyncCompleted(object sender, AsyncCompletedEventArgs e) {
             Downloading = false;
+            if (e.Cancelled)
+                return;
             if (e.Error != null) {
                 LogWindow.Dispatcher.Invoke(new term.AddTextToLogCallBack(LogWindow.AddTextToLog), NomEmission + " : " + e.Error.Message + Environment.NewLine);
             }
-            else if (!e.Cancelled) {
+            else {
                 _downloadComplete = true;
                 OnPropertyChanged("DownloadComplete");
                 if (MainWindow.WindowState == WindowState.Minimized) {
