@@ -1126,7 +1126,7 @@ namespace MediaCUB
             System.Windows.Application.Current.Shutdown();
         }
 
-        private void image1_ImageFailed(object sender, MouseButtonEventArgs e)
+        private void image1_MouseDown(object sender, MouseButtonEventArgs e)
         {
            if (WindowState == WindowState.Normal)
             {
@@ -1138,12 +1138,12 @@ namespace MediaCUB
             }
         }
 
-        private void image3_ImageFailed(object sender, MouseButtonEventArgs e)
+        private void image3_MouseDown(object sender, MouseButtonEventArgs e)
         {
             WindowState = WindowState.Minimized;
         }
 
-        private void image4_ImageFailed(object sender, MouseButtonEventArgs e)
+        private void image4_MouseDown(object sender, MouseButtonEventArgs e)
         {
             About AboutForm = new About();
             AboutForm.ShowDialog();
