@@ -44,13 +44,13 @@ namespace MediaCUB {
         term LogWindow = term.GetInstance();
         Window1 MainWindow = Window1.GetInstance();
 
-        bool _UseSfwVfy;
-        string _SfwVfyUrl = null;
+        bool _UseSwfVfy;
+        string _SwfVfyUrl = null;
 
         public EmissionHelper(string nomEmission, string dateDiffusion, string finDateDiffusion, string resume, string imgUrl, string fileName, string videoUrl, string lenght, string width, string height, object objEmission, object objConfig, bool useSwfVfy, string swfVfyUrl) {
             _NomEmission = nomEmission;
             _DateDiffusion = dateDiffusion;
-            _FinDateDiffusion = finDateDiffusion; ;
+            _FinDateDiffusion = finDateDiffusion;
             _Resume = resume;
             _ImgUrl = imgUrl;
             _ObjEmission = objEmission;
@@ -61,8 +61,8 @@ namespace MediaCUB {
             _width = width;
             _height = height;
             _downloadPath = Properties.Settings.Default.DownloadFolder + "\\" + _fileName;
-            _UseSfwVfy = useSwfVfy;
-            _SfwVfyUrl = swfVfyUrl;
+            _UseSwfVfy = useSwfVfy;
+            _SwfVfyUrl = swfVfyUrl;
             client.DownloadFileCompleted += new AsyncCompletedEventHandler(DlAsyncCompleted);
         }
 
@@ -83,7 +83,7 @@ namespace MediaCUB {
         {
             if (VideoUrl.StartsWith("rtmp"))
             {
-                Rtmpdump r = new Rtmpdump(DownloadPath, VideoUrl, _SfwVfyUrl, _UseSfwVfy, true);
+                Rtmpdump r = new Rtmpdump(DownloadPath, VideoUrl, _SwfVfyUrl, _UseSwfVfy, true);
                 if (MainWindow.CurChannelLoader.Value == "TOU")
                 {
                     string patternrmtp = @"(.*?)(?=<break>)";
@@ -241,8 +241,8 @@ namespace MediaCUB {
                     }
                     else if (s.Contains("%")) {
                         DlProgress = DownloadCancel == true ? 0 : GetProgressValue(s, sender);
-                        DlSpeed = Math.Round(double.Parse(s.Split('k')[0].Trim().Replace(",", Separateur).Replace(".", Separateur)) / double.Parse(s.Split('/')[1].Split('s')[0].Trim().Replace(".", Separateur).Replace(".", Separateur)), 0).ToString() + " Ko/s ";
-                        TimeSpan tsEta = TimeSpan.FromSeconds(Math.Round(double.Parse(s.Split('/')[1].Split('s')[0].Trim().Replace(".", Separateur).Replace(".", Separateur)) / DlProgress * (100.0 - DlProgress), 0));
+                        DlSpeed = Math.Round(double.Parse(s.Split('k')[0].Trim().Replace(",", Separateur).Replace(".", Separateur)) / double.Parse(s.Split('/')[1].Split('s')[0].Trim().Replace(".", Separateur)), 0).ToString() + " Ko/s ";
+                        TimeSpan tsEta = TimeSpan.FromSeconds(Math.Round(double.Parse(s.Split('/')[1].Split('s')[0].Trim().Replace(".", Separateur)) / DlProgress * (100.0 - DlProgress), 0));
                         string min = "00" + tsEta.Minutes.ToString();
                         string sec = "00" + tsEta.Seconds.ToString();
                         DlETA = min.Substring(min.Length - 2) + ":" + sec.Substring(sec.Length - 2);
