@@ -63,6 +63,7 @@ namespace MediaCUB {
             _downloadPath = Properties.Settings.Default.DownloadFolder + "\\" + _fileName;
             _UseSwfVfy = useSwfVfy;
             _SwfVfyUrl = swfVfyUrl;
+            client.DownloadProgressChanged += new DownloadProgressChangedEventHandler(DlAsyncDataReceived);
             client.DownloadFileCompleted += new AsyncCompletedEventHandler(DlAsyncCompleted);
         }
 
@@ -136,7 +137,6 @@ namespace MediaCUB {
                     return;
                 }
                 this.StartDlTime = DateTime.Now;
-                client.DownloadProgressChanged += new DownloadProgressChangedEventHandler(DlAsyncDataReceived);
                 client.DownloadFileAsync(new Uri(VideoUrl), DownloadPath);
             }
             else
