@@ -237,7 +237,7 @@ namespace MediaCUB
                         client.Encoding = Encoding.UTF8;
                         j = new JavaScriptSerializer().Deserialize<MediaCUB.TF1.WatJson>(client.DownloadString(Settings.Default.TF1WatInterface + Text(item, "guid") + Settings.Default.TF1GetUrlParam));
                     }
-                    WatObject w = new WatObject(j.id, j.title, j.views, j.expl, j.embedkey, j.type, j.owner, j.homeurl, j.preview, j.description, j.hdurl, j.url, j.duration, j.widht, j.height);
+                    WatObject w = new WatObject(j.id, j.title, j.views, j.expl, j.embedkey, j.type, j.owner, j.homeurl, j.preview, j.description, j.hdurl, j.url, j.duration, j.width, j.height);
                     w.DateDiffusion = Text(item, "pubDate");
                     AddVideo(Convert(w));
                 }

@@ -25,7 +25,7 @@ namespace MediaCUB
         int _height;
         string _datedifusion;
 
-        public WatObject(int id, string title, int views, bool expl, string embedkey, string type, string owner, string homeurl, string preview, string description, string hdurl, string url, Int64 duration, int widht, int height)
+        public WatObject(int id, string title, int views, bool expl, string embedkey, string type, string owner, string homeurl, string preview, string description, string hdurl, string url, Int64 duration, int width, int height)
         {
             _id = id;
             _title = title;
@@ -55,7 +55,7 @@ namespace MediaCUB
                 string sec = "00" + (duration % 60).ToString();
                 _duration = min.Substring(min.Length - 2) + ":" + sec.Substring(sec.Length - 2);
             }
-            _width = widht;
+            _width = width;
             _height = height;
         }
 

@@ -20,7 +20,7 @@ namespace MediaCUB.TF1
         public string hdurl = "";
         public string url;
         public Int64 duration;
-        public int widht;
+        public int width;
         public int height;
     }
 }
