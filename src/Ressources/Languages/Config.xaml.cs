@@ -20,7 +20,7 @@ namespace MediaCUB
         {
             Settings settings = Settings.Default;
 
-            settings.MediaCUBProxyPass = MCPass.Password == "" ? settings.MediaCUBProxyPass = "" : settings.MediaCUBProxyPass = Crypto.EncryptString(Crypto.ToSecureString(MCPass.Password)); 
+            settings.MediaCUBProxyPass = MCPass.Password == "" ? "" : Crypto.EncryptString(Crypto.ToSecureString(MCPass.Password));
             WebRequest.DefaultWebProxy = outils.GetProxy();
 
             settings.Save();
