@@ -663,7 +663,7 @@ namespace MediaCUB
 
                             foreach (PLUZZ.listeAutocompletionItem p in PLUZZConfig.Items)
                             {
-                                if ((p.chaine_principale != null) && (cbbCategorie.SelectedItem.ToString().ToLower() == p.chaine_principale.ToString().ToLower()))
+                                if ((p.chaine_principale != null) && (cbbCategorie.SelectedItem.ToString().ToLower() == p.chaine_principale.ToLower()))
                                 {
                                     cbbEmission.Items.Add(p.Value.ToString());
                                 }
@@ -702,7 +702,7 @@ namespace MediaCUB
                             {
                                 var NewItem = new ComboBoxItem();
                                 NewItem.Name = "Cat_" + S.ID.ToString();
-                                NewItem.Content = S.NOM.ToString(); ;
+                                NewItem.Content = S.NOM.ToString();
                                 cbbEmission.Items.Add(NewItem);
                                 cbbEmission.SelectedValuePath = "Name";
 
@@ -888,7 +888,7 @@ namespace MediaCUB
                                 case "CPLUS":
                                     #region Comportements des emissions pour Canal +
 
-                                    this.WorkItemParam = cbbEmission.SelectedValue.ToString().Split(new char[] { '_' })[1].ToString();
+                                    this.WorkItemParam = cbbEmission.SelectedValue.ToString().Split(new char[] { '_' })[1];
                                     //Méthode avec smartThreadPool
                                     if (this.smartThreadPool.IsIdle)
                                     {
@@ -1029,7 +1029,7 @@ namespace MediaCUB
             {
                 this.CurChannelLoader.stop();
             }
-            lblCurentVideo.Content = ((Grille.Items.Count != 0) ? (lblNumVideo.Content = Grille.Items.Count) : (lblNumVideo.Content = ""));
+            lblCurentVideo.Content = (Grille.Items.Count != 0) ? Grille.Items.Count.ToString() : "";
             lblNumVideo.Content = "";
         }
 
@@ -1067,7 +1067,6 @@ namespace MediaCUB
         //Evenement du context menu (permets des actions sur la grille2)
         private void ctxEmissionHandler(object sender, RoutedEventArgs e)
         {
-            ContextMenu parent = (ContextMenu)sender;
             if (e.Source == this.DOWNLOAD)
             {
                 ((EmissionHelper)Grille.SelectedItem).Download();
@@ -1110,10 +1109,10 @@ namespace MediaCUB
                     LogWindow.Dispatcher.Invoke(new term.AddTextToLogCallBack(LogWindow.AddTextToLog), new object[] { exp.Message + Environment.NewLine });
                 }
             }
-            if ((e.Source == this.CANCEL) && (EmissionHelper)Grille2.SelectedItem != null)
+            if ((e.Source == this.CANCEL) && Grille2.SelectedItem != null)
             {
                 ((EmissionHelper)Grille2.SelectedItem).KillDownload();
-                Grille2.Items.Remove((EmissionHelper)Grille2.SelectedItem);
+                Grille2.Items.Remove(Grille2.SelectedItem);
             }
         }
 
