@@ -124,8 +124,7 @@ namespace MediaCUB {
                 {
                     if (DownloadPath.EndsWith("\\") || DownloadPath == "") 
                     {
-                        var rgx = new System.Text.RegularExpressions.Regex("[\\/:*?\"<>|]");
-                        DownloadPath += ChannelLoader.FileName(rgx.Replace(NomEmission.Split('(')[0], ""), VideoUrl);
+                        DownloadPath += ChannelLoader.FileName(NomEmission.Split('(')[0], VideoUrl);
                     }
                     if (DownloadPath == "") 
                     {
